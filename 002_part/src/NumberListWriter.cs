@@ -11,13 +11,13 @@ static class NumberListWriter {
             using (var writer = new StreamWriter(file, Encoding.ASCII)) {
                 // Unix line endings keep every line the same size on all platforms.
                 writer.NewLine = "\n";
-                int linems = args.Length > 0 ? int.Parse(args[0]) : 1000000;
+                int lineCount = args.Length > 0 ? int.Parse(args[0]) : 1000000;
                 // Fixed seed makes every run produce the same numbers.
                 var rnd = new System.Random(42);
-                for (int i = 0; i < linems; i++) {
+                for (int i = 0; i < lineCount; i++) {
                     for (int j = 0; j < 45; j++) {
                         if (j == 0) {
-                            writer.Write((j + 1) * i);
+                            writer.Write(i);
                         }
                         else {
                             writer.Write(' ');
