@@ -9,7 +9,7 @@ internal static class DuplicateRemover
     static void Main(string[] args)
     {
         using var src = new FileStream("list.txt", FileMode.Open, FileAccess.Read);
-        using var stream = new StreamReader(src, Encoding.ASCII);
+        using var reader = new StreamReader(src, Encoding.ASCII);
 
         using var dest = new FileStream("nodup.txt", FileMode.Create, FileAccess.Write);
         using var writer = new StreamWriter(dest, Encoding.ASCII);
@@ -17,7 +17,7 @@ internal static class DuplicateRemover
 
         Dictionary<string, int> seen = new();
         while (true) {
-            string? line = stream.ReadLine();
+            string? line = reader.ReadLine();
             if (line is null) break;
             string[] toks = line.Split(';');
 
